@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using NPoco;
+using Npgsql;
 using Prism.Commands;
 using Prism.Mvvm;
 using ToolboxDatabaseManagement.Tools;
@@ -22,7 +23,7 @@ namespace ToolboxDatabaseManagement.ViewModel
         public void DeleteDatabase(DatabasePackage package)
         {
             using (var db = new Database(
-                String.Format(DatabaseDetector.ConnectionString, PostgreSQLPort, "YOUR_PASSWORD", "qsartoolbox"), "Npgsql31")
+                String.Format(DatabaseDetector.ConnectionString, PostgreSQLPort, "YOUR_PASSWORD", "qsartoolbox"), DatabaseType.PostgreSQL, NpgsqlFactory.Instance)
             )
             {
                 db.OpenSharedConnection();
@@ -62,7 +63,7 @@ namespace ToolboxDatabaseManagement.ViewModel
                 InstalledDatabasePackages.Clear();
                 using (var db = new Database(
                     String.Format(DatabaseDetector.ConnectionString,
-                        PostgreSQLPort, PostgreSQLPassword, "postgres"), "Npgsql31")
+                        PostgreSQLPort, PostgreSQLPassword, "postgres"), DatabaseType.PostgreSQL, NpgsqlFactory.Instance)
                 )
                 {
                     db.OpenSharedConnection();
