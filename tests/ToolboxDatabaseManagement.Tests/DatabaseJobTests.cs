@@ -11,15 +11,15 @@ namespace ToolboxDatabaseManagement.Tests
     // Both jobs run against the PostgreSQL server that .ci/run starts, one after the other in this class.
     public class DatabaseJobTests
     {
-        private static string ConnectionString(string user)
+        private static string ConnectionString()
         {
             return String.Format(DatabaseDetector.ConnectionString,
-                Environment.GetEnvironmentVariable("PGPORT"), Environment.GetEnvironmentVariable("PGPASSWORD"), user);
+                Environment.GetEnvironmentVariable("PGPORT"), Environment.GetEnvironmentVariable("PGPASSWORD"), "postgres");
         }
 
         private static Database Connect()
         {
-            return new Database(ConnectionString("postgres"), DatabaseType.PostgreSQL, NpgsqlFactory.Instance);
+            return new Database(ConnectionString(), DatabaseType.PostgreSQL, NpgsqlFactory.Instance);
         }
 
         [Fact]
@@ -51,7 +51,7 @@ namespace ToolboxDatabaseManagement.Tests
                 db.Execute(@"CREATE DATABASE ""EpiReports42""");
                 try
                 {
-                    var builder = new NpgsqlConnectionStringBuilder(ConnectionString("postgres")) { Database = "EpiReports42", Pooling = false };
+                    var builder = new NpgsqlConnectionStringBuilder(ConnectionString()) { Database = "EpiReports42", Pooling = false };
                     using (var connection = new NpgsqlConnection(builder.ConnectionString))
                     {
                         connection.Open();
