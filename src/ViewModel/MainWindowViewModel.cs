@@ -23,7 +23,7 @@ namespace ToolboxDatabaseManagement.ViewModel
         public void DeleteDatabase(DatabasePackage package)
         {
             using (var db = new Database(
-                String.Format(DatabaseDetector.ConnectionString, PostgreSQLPort, "YOUR_PASSWORD", "qsartoolbox"), DatabaseType.PostgreSQL, NpgsqlFactory.Instance)
+                String.Format(DatabaseDetector.ConnectionString, PostgreSQLPort, PostgreSQLPassword, "postgres"), DatabaseType.PostgreSQL, NpgsqlFactory.Instance)
             )
             {
                 db.OpenSharedConnection();
@@ -110,8 +110,15 @@ namespace ToolboxDatabaseManagement.ViewModel
 
                     foreach (var package in databasesToDelete)
                     {
-                        DeleteDatabase(package);
-                        InstalledDatabasePackages.Remove(package);
+                        try
+                        {
+                            DeleteDatabase(package);
+                            InstalledDatabasePackages.Remove(package);
+                        }
+                        catch (Exception e)
+                        {
+                            MessageBox.Show(e.Message);
+                        }
                     }
                 });
             }
