@@ -16,7 +16,7 @@ namespace ToolboxDatabaseManagement
             DataContext = new MainWindowViewModel();
         }
 
-        private void UIElement_OnPreviewTextInputment_OnPreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void UIElement_OnPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             var regex = new Regex("[^0-9]+"); //regex that matches disallowed text
             e.Handled = regex.IsMatch(e.Text);
