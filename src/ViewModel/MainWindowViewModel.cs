@@ -33,9 +33,8 @@ namespace ToolboxDatabaseManagement.ViewModel
 
                     try
                     {
-                        int result = db.Execute(TerminateSelect, dbName);
-                        string SQL = String.Format(DropDatabaseSQL, dbName.Replace("\"", "\"\""));
-                        result = db.Execute(SQL);
+                        db.Execute(TerminateSelect, dbName);
+                        db.Execute(String.Format(DropDatabaseSQL, dbName.Replace("\"", "\"\"")));
                     }
                     catch (Exception e)
                     {
